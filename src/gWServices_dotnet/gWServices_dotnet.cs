@@ -5,11 +5,10 @@ namespace gWServices_dotnet
     using System.Runtime.InteropServices;
 
     /// <summary>
-    /// Embedded (no-PIA) interop type: TypeIdentifier means the runtime matches this interface to
-    /// the registered COM type by its Guid, so the Guid and DispIds must match the server's type
-    /// library exactly or calls fail at run time.
+    /// Interop type matched to the registered COM type by its Guid, so the Guid and DispIds must
+    /// match the server's type library exactly or calls fail at run time.
     /// </summary>
-    [ComImport, TypeIdentifier, Guid("A6B73346-642F-41F1-8339-B7F0E3F0E2B7")]
+    [ComImport, Guid("A6B73346-642F-41F1-8339-B7F0E3F0E2B7")]
     public interface IGWBusinessServices7
     {
         [DispId(42000)]
@@ -24,14 +23,14 @@ namespace gWServices_dotnet
     /// Only the members used here are declared; each call is bound by its DispId, so adding or
     /// reordering members is harmless as long as every DispId stays the server's value.
     /// </summary>
-    [ComImport, TypeIdentifier, Guid("91421A17-8C1E-4E05-A158-D2C71CAE4941")]
+    [ComImport, Guid("91421A17-8C1E-4E05-A158-D2C71CAE4941")]
     public interface IGWCentralService7
     {
         [DispId(30914)]
         string Databases { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)] [return: MarshalAs(UnmanagedType.BStr)] [DispId(30914)] get; }
     }
 
-    [ComImport, TypeIdentifier, Guid("9712B27C-A71F-4B7A-908E-BD5468C30312")]
+    [ComImport, Guid("9712B27C-A71F-4B7A-908E-BD5468C30312")]
     public interface IGWDataService7
     {
         [DispId(30003)]

@@ -259,7 +259,7 @@ namespace belrovio.CoreLibrary
             dataService.Open("SELECT * FROM " + tableName + " WHERE 1 = 2", true);
             // The new record's GUID is fetched before AddNew, so it is returned even though AddNew
             // runs afterwards.
-            byte[] guid = dataService.GetAddnewGUID();
+            byte[] guid = (byte[])dataService.GetAddnewGUID();
 
             // Keys and Values of the same unmodified dictionary enumerate in matching order, so
             // names and values stay paired.
@@ -379,7 +379,7 @@ namespace belrovio.CoreLibrary
                 for (int i = 1; i <= dataService.RecordCount; i++)
                 {
                     dataService.AbsolutePosition = i;
-                    guids.Add(dataService["GGUID"]);
+                    guids.Add((byte[])dataService["GGUID"]);
                 }
             }
 
@@ -425,7 +425,7 @@ namespace belrovio.CoreLibrary
             ds.TeamFilter = "CASLoggedInUser,CASExternalAccess:0,CASPublicRecords";
             // Open returns the field description array used to build the columns; with null, the
             // table gets no columns and no rows.
-            object[,] fieldsArray = ds.Open(queryStr, true);
+            object[,] fieldsArray = (object[,])ds.Open(queryStr, true);
 
             if (fieldsArray != null)
                 fieldInfoList.SetupList(fieldsArray);
@@ -443,7 +443,7 @@ namespace belrovio.CoreLibrary
                     ds.AbsolutePosition = i;
                     // Relies on RowCollect giving values in the same column order as the field
                     // array.
-                    row.ItemArray = ds.RowCollect;
+                    row.ItemArray = (object[])ds.RowCollect;
                     tableSchema.Rows.Add(row);
                 }
             }

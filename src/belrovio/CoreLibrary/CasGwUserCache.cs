@@ -65,7 +65,7 @@ namespace belrovio.CoreLibrary
             // Benutzer laden
             string sql = @"SELECT GGUID, USERNAME FROM SYSUSER WHERE USERTYPE = 'U'";
             var ds = CasGwHelper.CreateDataService(sessionTicket);
-            ds.Open(sql);
+            ds.Open(sql, true);
             if (!ds.Empty())
                 for (int i = 1; i <= ds.RecordCount; i++)
                 {
@@ -76,7 +76,7 @@ namespace belrovio.CoreLibrary
             // Gruppen laden
             sql = @"SELECT GGUID, GROUPNAME FROM SYSGROUP WHERE USERTYPE = 'GU'";
             ds = CasGwHelper.CreateDataService(sessionTicket);
-            ds.Open(sql);
+            ds.Open(sql, true);
             if (!ds.Empty())
                 for (int i = 1; i <= ds.RecordCount; i++)
                 {
