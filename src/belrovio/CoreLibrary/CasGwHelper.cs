@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Threading;
 using gWServices_dotnet;
 
@@ -70,13 +71,15 @@ namespace belrovio.CoreLibrary
             return b;
         }
 
-        private static object CreateServerOnHost(Guid clsid, string hostName)
+        internal static object CreateServerOnHost(Guid clsid, string hostName)
         {
             // A null or empty host creates the server on the local machine.
             if (String.IsNullOrEmpty(hostName)) hostName = Environment.MachineName;
 
-            // Passing true makes a failed class lookup throw instead of returning null.
-            Type type = Type.GetTypeFromCLSID(clsid, hostName, true);
+            // Passing true makes a failed class lookup throw instead of returning null. Where there
+            // is no COM registry, a loaded class carrying the class id in its Guid serves instead.
+            Type type = Environment.OSVersion.Platform == PlatformID.Win32NT ? Type.GetTypeFromCLSID(clsid, hostName, true)
+                : AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes()).First(t => t.IsClass && t.IsDefined(typeof(GuidAttribute), false) && t.GUID == clsid);
             return Activator.CreateInstance(type);
         }
 
@@ -84,11 +87,11 @@ namespace belrovio.CoreLibrary
         {
             if (String.IsNullOrEmpty(sessionTicket)) throw new CasGwException("Empty session ticket provided.");
 
-            // The host is taken after the last '@', so a ticket "srv@00001234" yields "srv"; a
-            // ticket ending in '@' yields an empty host, which then means the local machine.
+            // The host is taken before the last '@', so a ticket "srv@00001234" yields "srv"; a
+            // ticket starting with '@' yields an empty host, which then means the local machine.
             var idx = sessionTicket.LastIndexOf("@");
             if (idx < 0) throw new CasGwException($"Invalid session ticket '{sessionTicket}'.");
-            return sessionTicket.Substring(idx + 1);
+            return sessionTicket.Substring(0, idx);
         }
 
         public static IGWUserService7 CreateUserServiceOnHost(string hostName)

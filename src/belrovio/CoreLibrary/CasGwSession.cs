@@ -30,8 +30,7 @@ namespace belrovio.CoreLibrary
         {
             // create WorldClient object
             const string workClClsId = "A570B7B4-1BE7-11D2-8B5C-00104B492AE3";
-            var classType = Type.GetTypeFromCLSID(new Guid(workClClsId));
-            _Session = (TWCAxSession)Activator.CreateInstance(classType);
+            _Session = (TWCAxSession)CasGwHelper.CreateServerOnHost(new Guid(workClClsId), null);
 
             // Name and database are joined by two CR/LF pairs into one login entry.
             var userEntry = userName + "\r\n\r\n" + database;
