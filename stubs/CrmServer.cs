@@ -67,6 +67,14 @@ namespace CrmServerStandIn
             }
         }
 
+        internal static object Scalar(SqliteConnection connection, string sql, params object[] values)
+        {
+            using (var command = CreateCommand(connection, sql, values))
+            {
+                return command.ExecuteScalar();
+            }
+        }
+
         internal static SqliteCommand CreateCommand(SqliteConnection connection, string sql, params object[] values)
         {
             var command = new SqliteCommand(sql, connection);
@@ -113,6 +121,27 @@ namespace CrmServerStandIn
             if (ticket == null || !_Sessions.TryGetValue(ticket, out session))
                 throw new ArgumentException(string.Format("Unknown session ticket '{0}'.", ticket));
             return session;
+        }
+    }
+
+    /// <summary>
+    /// A service bound to a live session ticket, connected to that session's database.
+    /// </summary>
+    public abstract class SessionService
+    {
+        private string _SessionTicket;
+        internal CrmServer.UserSession _Session;
+        internal SqliteConnection _Connection;
+
+        public string SessionTicket
+        {
+            get { return _SessionTicket; }
+            set
+            {
+                _Session = CrmServer.GetSession(value);
+                _SessionTicket = value;
+                _Connection = CrmServer.Connect(_Session.Database);
+            }
         }
     }
 }

@@ -14,7 +14,7 @@ namespace CrmServerStandIn
     /// the last result with a current row; its relation manager is the service itself.
     /// </summary>
     [Guid("5E74F105-F6C3-40F6-AAF4-874B5BD8309F")]
-    public class DataService : IGWDataService7, IRelationManager4
+    public class DataService : SessionService, IGWDataService7, IRelationManager4
     {
         // ADO type codes of the .NET types that the SQLite columns give.
         private static readonly Dictionary<Type, int> AdoTypes = new Dictionary<Type, int>
@@ -23,9 +23,6 @@ namespace CrmServerStandIn
             { typeof(decimal), 14 }, { typeof(bool), 11 }, { typeof(DateTime), 135 }, { typeof(byte[]), 204 },
         };
 
-        private string _SessionTicket;
-        private CrmServer.UserSession _Session;
-        private SqliteConnection _Connection;
         private SqliteTransaction _Transaction;
         private DataTable _Result = new DataTable();
         private string _TableName;
@@ -34,20 +31,6 @@ namespace CrmServerStandIn
         public IRelationManager4 RelationManager
         {
             get { return this; }
-        }
-
-        /// <summary>
-        /// Takes a live ticket only, and connects to that session's database.
-        /// </summary>
-        public string SessionTicket
-        {
-            get { return _SessionTicket; }
-            set
-            {
-                _Session = CrmServer.GetSession(value);
-                _SessionTicket = value;
-                _Connection = CrmServer.Connect(_Session.Database);
-            }
         }
 
         public object TeamFilter { get; set; }

@@ -13,17 +13,25 @@ using Xunit;
 namespace belrovio.CoreLibrary.Tests
 {
     /// <summary>
-    /// Login and record jobs through the helper, on a fresh database of the server stand-in.
+    /// Each test logs in to a fresh database of the server stand-in.
     /// </summary>
-    public class RecordJobTests
+    public abstract class StandInTests
     {
-        private readonly string _Ticket;
+        protected static readonly string Folder = Path.Combine(Path.GetTempPath(), "corelibrary-tests");
+        protected readonly string _Ticket;
 
-        public RecordJobTests()
+        protected StandInTests()
         {
-            CrmServer.CreateDatabase(Path.Combine(Path.GetTempPath(), "corelibrary-tests"), "CRM");
+            CrmServer.CreateDatabase(Folder, "CRM");
             Assert.True(CasGwHelper.LoginCasGw("admin", "secret", null, "CRM", out _Ticket));
         }
+    }
+
+    /// <summary>
+    /// Login and record jobs through the helper.
+    /// </summary>
+    public class RecordJobTests : StandInTests
+    {
 
         private byte[] InsertAddress(string company, int employees)
         {

@@ -421,7 +421,7 @@ namespace belrovio.CoreLibrary
 
         public static DataTable QueryData(string sessionTicket, string queryStr)
         {
-            Trace.Debug(string.Format("QueryData({0}", queryStr));
+            Trace.Debug(string.Format("QueryData({0})", queryStr));
             var fieldInfoList = new CasGwFieldInfoList();
             var tableSchema = new DataTable();
             var ds = CreateDataService(sessionTicket);
