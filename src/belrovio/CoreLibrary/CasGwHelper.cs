@@ -76,10 +76,13 @@ namespace belrovio.CoreLibrary
             // A null or empty host creates the server on the local machine.
             if (String.IsNullOrEmpty(hostName)) hostName = Environment.MachineName;
 
-            // Passing true makes a failed class lookup throw instead of returning null. Where there
-            // is no COM registry, a loaded class carrying the class id in its Guid serves instead.
-            Type type = Environment.OSVersion.Platform == PlatformID.Win32NT ? Type.GetTypeFromCLSID(clsid, hostName, true)
-                : AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes()).First(t => t.IsClass && t.IsDefined(typeof(GuidAttribute), false) && t.GUID == clsid);
+            // Passing true makes a failed class lookup throw instead of returning null.
+            Type type = Type.GetTypeFromCLSID(clsid, hostName, true);
+
+            // Where there is no COM registry, a loaded class carrying the class id in its Guid
+            // serves in place of the registered server.
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+                type = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes()).First(t => t.IsClass && t.IsDefined(typeof(GuidAttribute), false) && t.GUID == clsid);
             return Activator.CreateInstance(type);
         }
 
