@@ -115,6 +115,11 @@ namespace CrmServerStandIn
             _Sessions.TryRemove(ticket, out session);
         }
 
+        internal static bool IsLoggedIn(string ticket)
+        {
+            return _Sessions.ContainsKey(ticket);
+        }
+
         internal static UserSession GetSession(string ticket)
         {
             UserSession session;

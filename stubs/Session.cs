@@ -37,17 +37,23 @@ namespace CrmServerStandIn
 
     /// <summary>
     /// Stand-in of the workstation client: logs in with "name\r\n\r\ndatabase" as the user service
-    /// does, and logs out when its view closes.
+    /// does, or takes over the session it logged in last while that lasts, and logs out when its
+    /// view closes.
     /// </summary>
     [Guid("A570B7B4-1BE7-11D2-8B5C-00104B492AE3")]
     public class WorkstationClient : TWCAxSession
     {
+        private static string _ActiveTicket = "";
         private string _Ticket = "";
 
-        public void ExternalLogin(bool Option1, string UserEntry, string Password, string ServerName, bool Option2)
+        public void ExternalLogin(bool UseActiveSession, string UserEntry, string Password, string ServerName, bool Option2)
         {
-            var entry = UserEntry.Split(new[] { "\r\n\r\n" }, StringSplitOptions.None);
-            _Ticket = CrmServer.Login(entry[0], entry.Length > 1 ? entry[1] : null);
+            if (!UseActiveSession || !CrmServer.IsLoggedIn(_ActiveTicket))
+            {
+                var entry = UserEntry.Split(new[] { "\r\n\r\n" }, StringSplitOptions.None);
+                _ActiveTicket = CrmServer.Login(entry[0], entry.Length > 1 ? entry[1] : null);
+            }
+            _Ticket = _ActiveTicket;
         }
 
         public bool LoggedOn

@@ -26,7 +26,7 @@ namespace belrovio.CoreLibrary.Tests
         public void ToSqlStringWritesEachTypeAsSqlLiteral()
         {
             var culture = Thread.CurrentThread.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE") { DateTimeFormat = { TimeSeparator = "." } };
             try
             {
                 Assert.Equal("'O''Brien'", ValueConverter.ToSqlString("O'Brien"));
@@ -38,6 +38,8 @@ namespace belrovio.CoreLibrary.Tests
                 Assert.Equal("2.25", ValueConverter.ToSqlString(2.25));
                 Assert.Equal("'x'", ValueConverter.ToSqlString('x'));
                 Assert.Equal("42", ValueConverter.ToSqlString(42));
+                Assert.Equal("NULL", ValueConverter.ToSqlString(DBNull.Value));
+                Assert.Equal("NULL", ValueConverter.ToSqlString(null));
                 Assert.Equal("2024-03-05 14:07:09", ValueConverter.ObjectToString(new DateTime(2024, 3, 5, 14, 7, 9)));
                 Assert.Equal("0.5", ValueConverter.ObjectToString(0.5f));
             }

@@ -86,6 +86,8 @@ namespace belrovio.CoreLibrary.Tests
             {
                 Assert.True(session.LoggedOn);
                 Assert.Equal("Robert", session.UserName);
+                using (var other = new CasGwSession(null, "CRM", "admin", "", false))
+                    Assert.Equal("Admin", other.UserName);
                 ticket = session.SessionTicket;
                 Assert.NotNull(CasGwHelper.CreateDataService(ticket));
             }

@@ -13,6 +13,7 @@ namespace belrovio.CoreLibrary.Tests
         {
             Assert.Equal(typeof(string), DbTypeTranslator.GetNetTypeByAdoType(202));
             Assert.Equal("varbinary", DbTypeTranslator.GetSqlTypeNameByAdoType(204));
+            Assert.Equal("time", DbTypeTranslator.GetSqlTypeNameByAdoType(134));
             Assert.Equal("System.DateTime", DbTypeTranslator.GetNetTypeFullNameByAdoType(135));
             Assert.Equal("Int64", DbTypeTranslator.GetNetTypeNameByAdoType(20));
             Assert.Equal(typeof(decimal), DbTypeTranslator.GetNetTypeByDbType(DbType.Decimal));

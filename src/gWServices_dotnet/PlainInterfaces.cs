@@ -25,7 +25,7 @@ namespace Genesis
 {
     public interface TWCAxSession
     {
-        void ExternalLogin(bool Option1, string UserEntry, string Password, string ServerName, bool Option2);
+        void ExternalLogin(bool UseActiveSession, string UserEntry, string Password, string ServerName, bool Option2);
         bool LoggedOn { get; }
         string GetUserSessionTicket();
         void GetUserSessionInfo(ref string UserName, ref object UserSessionID);

@@ -297,10 +297,10 @@ namespace belrovio.CoreLibrary
             object lockGuid = null;
             var docService = CreateBusinessService(sessionTicket);
             docService.TeamFilter = "CASLoggedInUser,CASExternalAccess:0,CASPublicRecords";
-            // The document is checked out first; the lock returned in lockGuid is not used
-            // afterwards.
-            docService.Documents.CheckOutFile(documentGuid, ref lockGuid);
             object fileBlob = File.ReadAllBytes(filePath);
+            // The file is read before the document is checked out, so an unreadable file leaves no
+            // checkout behind; the lock returned in lockGuid is not used afterwards.
+            docService.Documents.CheckOutFile(documentGuid, ref lockGuid);
 
             var appName = "aaAPI";
             var fileName = Path.GetFileName(filePath);
@@ -317,8 +317,8 @@ namespace belrovio.CoreLibrary
             object lockGuid = null;
             var docService = CreateBusinessService(sessionTicket);
             docService.TeamFilter = "CASLoggedInUser,CASExternalAccess:0,CASPublicRecords";
-            docService.Documents.CheckOutFile(documentGuid, ref lockGuid);
             object fileBlob = File.ReadAllBytes(filePath);
+            docService.Documents.CheckOutFile(documentGuid, ref lockGuid);
 
             var appName = "aaAPI";
             var fileName = Path.GetFileName(filePath);

@@ -36,7 +36,7 @@ namespace belrovio.CoreLibrary
             var userEntry = userName + "\r\n\r\n" + database;
 
             // login worldclient
-            _Session.ExternalLogin(true, userEntry, password, serverName, true);
+            _Session.ExternalLogin(useActiveSession, userEntry, password, serverName, true);
 
             // On failure the ticket, user name and id stay null and LoggedOn stays false, with no
             // exception.

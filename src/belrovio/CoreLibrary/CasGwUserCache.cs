@@ -92,7 +92,7 @@ namespace belrovio.CoreLibrary
         /// <returns>Der UserCacheEintrag</returns>
         public CasGwUserCacheEntry FindEntryByName(string userName)
         {
-            return _Items.Where(e => e.UserName.Equals(userName, StringComparison.OrdinalIgnoreCase)).SingleOrDefault();
+            return _Items.Where(e => e.UserName.Equals(userName, StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
         }
         #endregion
     }

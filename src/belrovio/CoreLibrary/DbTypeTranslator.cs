@@ -62,7 +62,7 @@ namespace belrovio.CoreLibrary
             new DbTypeItem("datetime", 135, typeof(DateTime), DbType.DateTime, SqlDbType.DateTime),
             new DbTypeItem("datetime2", 133, typeof(DateTime), DbType.DateTime2, SqlDbType.DateTime2),
             new DbTypeItem("datetime2", 135, typeof(DateTime), DbType.DateTime2, SqlDbType.DateTime2),
-            new DbTypeItem("timestamp", 134, typeof(TimeSpan), DbType.Time, SqlDbType.Time),
+            new DbTypeItem("time", 134, typeof(TimeSpan), DbType.Time, SqlDbType.Time),
             // Binärdaten
             new DbTypeItem("binary", 128, typeof(byte[]), DbType.Binary, SqlDbType.Binary),
             new DbTypeItem("varbinary", 204, typeof(byte[]), DbType.Binary, SqlDbType.VarBinary),

@@ -88,6 +88,8 @@ namespace belrovio.CoreLibrary
         /// <returns>Converted value.</returns>
         public static string ToSqlString(object value)
         {
+            if (value == null || value == DBNull.Value)
+                return "NULL";
             Type t = value.GetType();
             if (t.Equals(typeof(Byte[])))
                 return ByteArrayToHexStr((Byte[])value);
@@ -97,11 +99,11 @@ namespace belrovio.CoreLibrary
                 return "'" + value.ToString() + "'";
             }
             if (t.Equals(typeof(Char)))
-                value = "'" + value.ToString() + "'"; // Hostvariablen, wie sie von gw verwendet werden
+                value = "'" + value.ToString().Replace("'", "''") + "'"; // Hostvariablen, wie sie von gw verwendet werden
             if (t.Equals(typeof(DateTime)))
             {
                 DateTime dt = (DateTime)value;
-                return "{ts '" + dt.ToString("yyyy-MM-dd HH:mm:ss") + "'}";
+                return "{ts '" + dt.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "'}";
             }
             if (t.Equals(typeof(bool)))
                 return ((bool)value ? "1" : "0");
@@ -126,7 +128,7 @@ namespace belrovio.CoreLibrary
             if (t.Equals(typeof(Byte[])))
                 return ByteArrayToHexStr((Byte[])value);
             if (t.Equals(typeof(DateTime)))
-                return ((DateTime)value).ToString("yyyy-MM-dd HH:mm:ss");
+                return ((DateTime)value).ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
             if (t.Equals(typeof(decimal)))
                 return ((decimal)value).ToString("G", System.Globalization.CultureInfo.InvariantCulture);
             if (t.Equals(typeof(double)))
