@@ -177,11 +177,9 @@ namespace belrovio.CoreLibrary
             var asmName = Path.GetFileName(asm.Location);
 
             // Produces a semicolon-separated list of key=value pairs with an empty ProductID.
-            var ticket = $"ProductID=;Module={loginSource + "-" + asmName};ClientComputer={Environment.MachineName}" +
+            return $"ProductID=;Module={loginSource + "-" + asmName};ClientComputer={Environment.MachineName}" +
                 $";ThreadID=managed:{Thread.CurrentThread.ManagedThreadId}" +
                 $";Version={vers}";
-
-            return ticket;
         }
 
         /// <summary>
@@ -200,8 +198,8 @@ namespace belrovio.CoreLibrary
                 var userService = CreateUserServiceOnHost(serverName);
 
                 // login gW
-                var ticket = GetSessionContext("belrovio.DocumentImporter");
-                sessionTicket = userService.LoginUser2(userName, password, ticket, database);
+                var context = GetSessionContext("belrovio.DocumentImporter");
+                sessionTicket = userService.LoginUser2(userName, password, context, database);
                 // Only whether a ticket was returned is logged, never the ticket or password.
                 Trace.Debug(string.Format("LoginCasGw({0}, {1}, {2}, {3})", userName, serverName, database, String.IsNullOrEmpty(sessionTicket) ? "<none>" : "***"));
 
@@ -294,38 +292,34 @@ namespace belrovio.CoreLibrary
 
         public static bool AddDocumentVersion(string sessionTicket, byte[] documentGuid, string filePath, string versionComment, string journalUser)
         {
-            object lockGuid = null;
+            object fileBuffer = null;
             var docService = CreateBusinessService(sessionTicket);
             docService.TeamFilter = "CASLoggedInUser,CASExternalAccess:0,CASPublicRecords";
             object fileBlob = File.ReadAllBytes(filePath);
             // The file is read before the document is checked out, so an unreadable file leaves no
-            // checkout behind; the lock returned in lockGuid is not used afterwards.
-            docService.Documents.CheckOutFile(documentGuid, ref lockGuid);
+            // checkout behind; the copy returned in fileBuffer is not used afterwards.
+            docService.Documents.CheckOutFile(documentGuid, ref fileBuffer);
 
-            var appName = "aaAPI";
+            var archiveAccessMode = "aaAPI";
             var fileName = Path.GetFileName(filePath);
             // Here the flag after the blob pair is true and a version comment is passed, unlike
             // UpdateDocument, which passes false and null.
-            var success = docService.Documents.CheckInFileEx2(documentGuid, ref appName, fileBlob, false, true, versionComment,
+            return docService.Documents.CheckInFileEx2(documentGuid, ref archiveAccessMode, fileBlob, false, true, versionComment,
                 ref fileName);
-
-            return success;
         }
 
         public static bool UpdateDocument(string sessionTicket, byte[] documentGuid, string filePath)
         {
-            object lockGuid = null;
+            object fileBuffer = null;
             var docService = CreateBusinessService(sessionTicket);
             docService.TeamFilter = "CASLoggedInUser,CASExternalAccess:0,CASPublicRecords";
             object fileBlob = File.ReadAllBytes(filePath);
-            docService.Documents.CheckOutFile(documentGuid, ref lockGuid);
+            docService.Documents.CheckOutFile(documentGuid, ref fileBuffer);
 
-            var appName = "aaAPI";
+            var archiveAccessMode = "aaAPI";
             var fileName = Path.GetFileName(filePath);
-            var success = docService.Documents.CheckInFileEx2(documentGuid, ref appName, fileBlob, false, false, null,
+            return docService.Documents.CheckInFileEx2(documentGuid, ref archiveAccessMode, fileBlob, false, false, null,
                 ref fileName);
-
-            return success;
         }
 
         public static void UpdateRecord(string sessionTicket, string tableName, byte[] recordId, Dictionary<string, object> fieldValues, string journalUser)
@@ -360,8 +354,7 @@ namespace belrovio.CoreLibrary
         /// <returns>a new file name</returns>
         public static string CreateNewArchiveFileName(string extension)
         {
-            string fileName = "gW~" + ByteArrayToHexStr(Guid.NewGuid().ToByteArray()) + extension;
-            return fileName;
+            return "gW~" + ByteArrayToHexStr(Guid.NewGuid().ToByteArray()) + extension;
         }
 
         /// <summary>
@@ -503,8 +496,7 @@ namespace belrovio.CoreLibrary
             var service = CreateUserServiceOnHost(ExtractHostnameFromSessionTicket(sessionTicket));
             var userSessionId = service.GetUserSessionIDByTicket2(sessionTicket);
             var sessionService = CreateSessionService(userSessionId);
-            var newNumber = sessionService.GetNewNumber(tableName, fieldName, "Standard");
-            return newNumber;
+            return sessionService.GetNewNumber(tableName, fieldName, "Standard");
         }
 
         /// <summary>
