@@ -21,7 +21,7 @@ namespace belrovio.CoreLibrary
         {
             if (string.IsNullOrEmpty(plainPassword))
                 return "";
-            PasswordDeriveBytes pwd = new PasswordDeriveBytes(Id.ToByteArray(), Id2.ToByteArray());
+            PasswordDeriveBytes pwd = new PasswordDeriveBytes(KeyPassword.ToByteArray(), KeySalt.ToByteArray());
             byte[] bytes = Encoding.Unicode.GetBytes(plainPassword);
 
             Rijndael alg = Rijndael.Create();
@@ -45,7 +45,7 @@ namespace belrovio.CoreLibrary
         {
             if (string.IsNullOrEmpty(encryptedText))
                 return "";
-            PasswordDeriveBytes pwd = new PasswordDeriveBytes(Id.ToByteArray(), Id2.ToByteArray());
+            PasswordDeriveBytes pwd = new PasswordDeriveBytes(KeyPassword.ToByteArray(), KeySalt.ToByteArray());
             byte[] bytes = System.Convert.FromBase64String(encryptedText.Trim());
 
             Rijndael alg = Rijndael.Create();
@@ -63,8 +63,8 @@ namespace belrovio.CoreLibrary
 
         #region business
 
-        private static readonly Guid Id = new Guid("{00000000-0000-0000-0000-000000000001}");
-        private static readonly Guid Id2 = new Guid("{00000000-0000-0000-0000-000000000002}");
+        private static readonly Guid KeyPassword = new Guid("{00000000-0000-0000-0000-000000000001}");
+        private static readonly Guid KeySalt = new Guid("{00000000-0000-0000-0000-000000000002}");
         #endregion
     }
 
